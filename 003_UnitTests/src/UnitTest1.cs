@@ -1,4 +1,4 @@
-using Bakalarska_prace_Evmerix_Syneno_Blazor_web_app.Data;
+using AldaVel.Data;
 
 namespace UnitTests;
 
@@ -28,6 +28,7 @@ public class UnitTest1
         Assert.True(result != null); 
     }
 
+    //out of range tests
     [Fact]
     public void TestOutOfRangeInputTextLength()
     {

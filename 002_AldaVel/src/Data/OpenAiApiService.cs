@@ -1,8 +1,8 @@
-using OpenAI.GPT3.Interfaces;
-using OpenAI.GPT3.Managers;
-using OpenAI.GPT3;
-using OpenAI.GPT3.ObjectModels.RequestModels;
-using OpenAI.GPT3.ObjectModels;
+using Betalgo.Ranul.OpenAI.Interfaces;
+using Betalgo.Ranul.OpenAI.Managers;
+using Betalgo.Ranul.OpenAI;
+using Betalgo.Ranul.OpenAI.ObjectModels.RequestModels;
+using Betalgo.Ranul.OpenAI.ObjectModels;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -12,7 +12,7 @@ namespace AldaVel.Data;
 
 public class OpenAiApiService
 {
-    private OpenAIService openAiService = new OpenAIService(new OpenAiOptions { ApiKey = "YOUR_OPENAI_API_KEY" });
+    private OpenAIService openAiService = new OpenAIService(new OpenAIOptions { ApiKey = "YOUR_OPENAI_API_KEY", BaseDomain = Environment.GetEnvironmentVariable("OPENAI_BASE_DOMAIN") });
 
     public async Task<string> CreateCompletition(string inputText, int responseTokenCount, float creativity)
     {
