@@ -18,7 +18,7 @@ public class CompletitionInputModel
     /// Creativity is passed straight through as the completion temperature, 0 to 2.
     /// </summary>
     [Required(ErrorMessage = "Creativity is required")]
-    [Range(0, 2, ErrorMessage = "Value should be in range of 0 and 2")]
+    [Range(0.0, 2.0, ErrorMessage = "Value should be in range of 0 and 2")]
     public float Creativity { get; set; } = 0;
 
     /// <summary>

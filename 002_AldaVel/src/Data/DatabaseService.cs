@@ -53,8 +53,6 @@ namespace AldaVel.Data
                 cmd.CommandText = "INSERT INTO ApiRequestLog(request, responseTokenCount, creativity, response, timeElapsed) VALUES (@request, @responseTokenCount, @creativity, @response, @timeElapsed)";
                 cmd.Parameters.AddWithValue("@request", request);
                 cmd.Parameters.AddWithValue("@responseTokenCount", responseTokenCount);
-                // The float creativity lands in an Int64 column, so fractional values like 0.7 are
-                // not kept as given.
                 cmd.Parameters.AddWithValue("@creativity", creativity);
                 cmd.Parameters.AddWithValue("@response", response);
                 cmd.Parameters.AddWithValue("@timeElapsed", timeElapsed);

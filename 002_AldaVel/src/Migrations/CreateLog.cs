@@ -16,7 +16,7 @@ public class CreateLog : Migration
             .WithColumn("id").AsInt32().NotNullable().Identity().PrimaryKey()
             .WithColumn("request").AsString(8000).Nullable()
             .WithColumn("responseTokenCount").AsInt32().NotNullable()
-            .WithColumn("creativity").AsInt64().NotNullable()
+            .WithColumn("creativity").AsFloat().NotNullable()
             .WithColumn("response").AsString(8000).Nullable()
             .WithColumn("timeElapsed").AsInt64().NotNullable();
     }
