@@ -89,6 +89,17 @@ public class AppTests : IClassFixture<WebApplicationFactory<Program>>
     }
 
     [Fact]
+    public void LogQueryOpensAgainAfterFailedOpen()
+    {
+        var databaseService = new DatabaseService("localhost", "aldavel", "aldavel", "wrong password");
+        Assert.Throws<MySqlException>(() => databaseService.LogQuery("a", 50, 0, "a", 1));
+
+        databaseService.Password = "aldavel";
+        Assert.True(databaseService.LogQuery("a", 50, 0, "a", 1));
+        databaseService.Close();
+    }
+
+    [Fact]
     public void ModelRejectsWhatTheServiceRejects()
     {
         var invalid = new[]

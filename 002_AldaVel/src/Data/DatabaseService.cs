@@ -1,5 +1,6 @@
 using MySql.Data.MySqlClient;
 using System;
+using System.Data;
 
 namespace AldaVel.Data
 {
@@ -24,12 +25,12 @@ namespace AldaVel.Data
         private MySqlConnection Connection { get; set; }
 
         /// <summary>
-        /// Opens only on first use; later calls return true without checking the connection state,
-        /// and it never returns false.
+        /// Opens on first use, and again whenever the connection is not open (a failed open or a
+        /// dropped connection); it never returns false.
         /// </summary>
         public bool OpenConn()
         {
-            if (Connection is null)
+            if (Connection?.State != ConnectionState.Open)
             {
                 // A missing database name throws before any connection string is built.
                 if (string.IsNullOrEmpty(Database))
@@ -47,7 +48,7 @@ namespace AldaVel.Data
         {
             if (OpenConn())
             {
-                MySqlCommand cmd = Connection.CreateCommand();
+                using MySqlCommand cmd = Connection.CreateCommand();
                 // Values go in as parameters, so prompt and response text are never spliced into
                 // the SQL.
                 cmd.CommandText = "INSERT INTO ApiRequestLog(request, responseTokenCount, creativity, response, timeElapsed) VALUES (@request, @responseTokenCount, @creativity, @response, @timeElapsed)";
