@@ -18,5 +18,5 @@ if [ "$1" = test ]; then
     until (: </dev/tcp/127.0.0.1/5006) 2>/dev/null; do sleep 1; done
     OPENAI_KEYED_BASE_DOMAIN=http://127.0.0.1:5006/ dotnet test --no-build
 else
-    ASPNETCORE_ENVIRONMENT=Development dotnet run --no-build --project 002_AldaVel/src
+    ASPNETCORE_ENVIRONMENT=Development dotnet run --no-build --project AldaVel
 fi
